@@ -604,8 +604,7 @@ public class MonsterController: MonoBehaviour
 
 							timer2 = 0;
 						}
-
-						if (Time.realtimeSinceStartup - timer2 > timeChaseRepath)
+						else if (Time.realtimeSinceStartup - timer2 > timeChaseRepath)
 						{
 							if (navMeshAgent.enabled)
 								navMeshAgent.SetDestination(playerTransform.position);
