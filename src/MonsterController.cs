@@ -160,7 +160,7 @@ public class MonsterController: MonoBehaviour
 		else
 		{
 			// Turning in place plays one step per 90 degrees of accumulated yaw.
-			rotateLength += transform.eulerAngles.y - prevEulerAnglesY;
+			rotateLength += Mathf.DeltaAngle(prevEulerAnglesY, transform.eulerAngles.y);
 
 			if (Mathf.Abs(rotateLength) > rotateStepLength)
 			{
@@ -215,8 +215,8 @@ public class MonsterController: MonoBehaviour
 
     /// <summary>
     /// Runs every 0.2 s. Step volume, object volume and inLight are cleared after each check, so
-    /// they only count if reported between checks. Returns true only on a detection, which also
-    /// sets Chase.
+    /// they only count if reported between checks. Returns true on a detection, which also sets
+    /// Chase, and on an attack.
     /// </summary>
     private bool _WatchHearLight(Vector3 posM, Vector3 posP)
     {
@@ -249,7 +249,7 @@ public class MonsterController: MonoBehaviour
                         if (!Physics.Linecast(posM, posP, maskWatch))
                         {
                             // Within attack range with a clear line the monster attacks at any
-                            // angle, and the call returns false.
+                            // angle, and the call returns true.
                             if (distMP < rangeAttack)
                             {
                                 navMeshAgent.Stop();
@@ -260,7 +260,7 @@ public class MonsterController: MonoBehaviour
 
                                 state = State.Attack;
 
-                                return ret;
+                                return true;
                             }
 
                             float angleMP = Vector3.Angle(dirM, dirMP);

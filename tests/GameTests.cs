@@ -337,6 +337,15 @@ public class GameTests
         Engine.Run(0.3f);
 
         Assert.True(Lost);
+
+        // An attack on the frame its idle ends holds: no later notice screams.
+        Meet(new Vector3(0, 0, -1.5f));
+
+        Engine.Frame(5.1f);
+
+        player.position = new Vector3(0, 0, 10);
+
+        Assert.False(Notices(2));
     }
 
     [Fact]
