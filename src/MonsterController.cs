@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using UnityEngine.UI;
-
 public class MonsterController: MonoBehaviour
 {
     enum State

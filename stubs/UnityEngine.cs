@@ -262,7 +262,3 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) => assets.Where(a => a.Key.StartsWith(path + "/")).Select(a => a.Value).ToArray();
     }
 }
-
-namespace UnityEngine.UI
-{
-}
