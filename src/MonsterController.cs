@@ -135,11 +135,7 @@ public class MonsterController: MonoBehaviour
 		if (onOneFloor == false)
 			return;
 
-		float speed;
-
-		var v = navMeshAgent.velocity;
-		
-		speed = v.magnitude;
+		float speed = navMeshAgent.velocity.magnitude;
 
 		if (speed > accuracy)
 		{
@@ -181,9 +177,7 @@ public class MonsterController: MonoBehaviour
 
 		RaycastHit hit;
 
-		Vector3 dir = transform.forward;
-
-		if (Physics.Raycast(transform.position + 2 * Vector3.up, dir, out hit, rangeOpen, maskOpen))
+		if (Physics.Raycast(transform.position + 2 * Vector3.up, transform.forward, out hit, rangeOpen, maskOpen))
 		{
 
 			Transform trans = hit.transform;
@@ -334,7 +328,7 @@ public class MonsterController: MonoBehaviour
 
         stepMinVolume = scale * minVolume;
 
-        stepMaxVolume = scale * maxVolume; ;
+        stepMaxVolume = scale * maxVolume;
     }
 
     public void Set(List<Vector3> positions)
@@ -374,7 +368,7 @@ public class MonsterController: MonoBehaviour
 
         stabSource = GameObject.Find("Stab").GetComponent<AudioSource>();
 
-        mStepsSource = GameObject.Find("mSteps").GetComponent<AudioSource>(); ;
+        mStepsSource = GameObject.Find("mSteps").GetComponent<AudioSource>();
 
         prevEulerAnglesY = transform.eulerAngles.y;
 

@@ -57,7 +57,7 @@ public class SpawnController : MonoBehaviour
 		// Integer division: e.g. 20 spawns for 7 pickups gives breaker 2. If spawns are fewer than
 		// count, breaker is 0, never reaches 0 after decrementing, and the loop runs until the
 		// list empties and indexing fails.
-		int breaker = Mathf.FloorToInt(spawns.Count / count);
+		int breaker = spawns.Count / count;
 		List<Vector3> used = new List<Vector3>();
 		for(int i = 0; i < count; i++)
 		{

@@ -216,8 +216,6 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
 
         public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
-
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
     }
 
     public static class Random
