@@ -60,9 +60,9 @@ public class DisorientationController: MonoBehaviour
 		{
 			float t = timer / duration;
 
-			float t2 = t * 20;
+			float farClip = t * 20;
 
-			cam.farClipPlane = t2 < 0.2f ? 0.2f : t2;
+			cam.farClipPlane = farClip < 0.2f ? 0.2f : farClip;
 
 			blurOptimized.blurSize = (1 - t) * 10;
 

@@ -268,9 +268,9 @@ public class MonsterController: MonoBehaviour
                     {
                         // Loudness plus falloff must beat 1.25. At 7.5 m of 15 the falloff adds
                         // 0.5, so objectVolumeN needs more than 0.75.
-                        float hearLightVolume = 1 - distMP / rangeHearObjects;
+                        float hearObjectsVolume = 1 - distMP / rangeHearObjects;
 
-                        if (objectVolumeN + hearLightVolume > 1.25f)
+                        if (objectVolumeN + hearObjectsVolume > 1.25f)
                         {
                             ret = true;
                         }
@@ -618,10 +618,10 @@ public class MonsterController: MonoBehaviour
 				
 				if (animator.IsInTransition(0))
 				{
-					AnimatorTransitionInfo transferInfo = animator.GetAnimatorTransitionInfo(0);
+					AnimatorTransitionInfo transitionInfo = animator.GetAnimatorTransitionInfo(0);
 					
 					// Disorientation and the charge start when the scream hands back to movement.
-					if (transferInfo.IsName("Scream -> Movement"))
+					if (transitionInfo.IsName("Scream -> Movement"))
 					{
 						Camera.main.GetComponent<DisorientationController>().Disorientation();
 
@@ -637,9 +637,9 @@ public class MonsterController: MonoBehaviour
 					// The scream sound starts once the Scream clip passes 40%.
 					if(screamSource.isPlaying == false)
 					{
-						AnimatorStateInfo asi0 = animator.GetCurrentAnimatorStateInfo(0);
+						AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
 
-						if (asi0.IsName("Scream") && asi0.normalizedTime > 0.4f)
+						if (stateInfo.IsName("Scream") && stateInfo.normalizedTime > 0.4f)
 							screamSource.Play();
 					}
 				}

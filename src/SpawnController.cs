@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class SpawnController : MonoBehaviour
 {
-	private float stepA;
+	private float angleStep;
 	int angles = 10;
 
 	/// <summary>
@@ -71,14 +71,14 @@ public class SpawnController : MonoBehaviour
 						spawn = spawn.FindChild("cupboard_drawer");
 						obj.parent = spawn;
 						obj.localPosition = new Vector3(0f, 0f, 0f);
-						// Random yaw in steps of stepA, 36 degrees with 10 angles.
-						obj.localEulerAngles = new Vector3(stepA * Random.Range(0, angles), -90f, -90f);
+						// Random yaw in steps of angleStep, 36 degrees with 10 angles.
+						obj.localEulerAngles = new Vector3(angleStep * Random.Range(0, angles), -90f, -90f);
 					}
 					else
 					{
 						obj.parent = spawn;
 						obj.localPosition = new Vector3(0f, 0.25f, -0.35f);
-						obj.localEulerAngles = new Vector3(stepA * Random.Range(0, angles), -90f, -90f);
+						obj.localEulerAngles = new Vector3(angleStep * Random.Range(0, angles), -90f, -90f);
 					}
 					break;
 				case "desk_A":
@@ -87,19 +87,19 @@ public class SpawnController : MonoBehaviour
 						spawn = spawn.FindChild("desk_drawer");
 						obj.parent = spawn;
 						obj.localPosition = new Vector3(0f, 0f, 0f);
-						obj.localEulerAngles = new Vector3(stepA * Random.Range(0, angles), -90f, -90f);
+						obj.localEulerAngles = new Vector3(angleStep * Random.Range(0, angles), -90f, -90f);
 					}
 					else
 					{
 						obj.parent = spawn;
 						obj.localPosition = new Vector3(-0.75f, 0.25f, -0.35f);
-						obj.localEulerAngles = new Vector3(stepA * Random.Range(0, angles), -90f, -90f);
+						obj.localEulerAngles = new Vector3(angleStep * Random.Range(0, angles), -90f, -90f);
 					}
 					break;
 				case "locker_A":
 					obj.parent = spawn;
 					obj.localPosition = new Vector3(Random.Range(0, 2) != 0 ? 0.39f : -0.39f, 0.25f, -0.35f);
-					obj.localEulerAngles = new Vector3(stepA * Random.Range(0, angles), -90f, -90f);
+					obj.localEulerAngles = new Vector3(angleStep * Random.Range(0, angles), -90f, -90f);
 					break;
 			}
 		}
@@ -120,13 +120,13 @@ public class SpawnController : MonoBehaviour
 
 	void Awake ()
 	{
-		stepA = 360f / angles;
+		angleStep = 360f / angles;
 		List<Vector3> positions = new List<Vector3>();
 		List<Object> objects = new List<Object>(Resources.LoadAll("Prefabs/Medicines"));
 
-		int countA = Random.Range(0, 2);
+		int countShift = Random.Range(0, 2);
 		// Splits 14 pickups as 6/8, 7/7 or 8/6 between the floors.
-		int count3rd = Random.Range(0, 2) != 0 ? 7 - countA : 7 + countA;
+		int count3rd = Random.Range(0, 2) != 0 ? 7 - countShift : 7 + countShift;
 		SetFloor(ref positions, ref objects, new List<GameObject>(GameObject.FindGameObjectsWithTag("Spawn_3rd")), count3rd);
 		SetFloor(ref positions, ref objects, new List<GameObject>(GameObject.FindGameObjectsWithTag("Spawn_4th")), 14 - count3rd);
 
